@@ -42,7 +42,8 @@ namespace VirtualPanelLib
   {
     Nominal,
     Shift,
-    Punctuation
+    Punctuation,
+    Numeric
   }
 
   /// <summary>

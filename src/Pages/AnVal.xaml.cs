@@ -145,25 +145,25 @@ namespace VirtualPanelLib.Pages
         private void Protocol_PacketArrived(System.Collections.Generic.List<byte> packet)
         {
             // Byte 4 holds the command code. Codes not listed here are ignored.
-            switch ((TSConstants)packet[4])
+            switch ((PanelCode)packet[4])
             {
-                case TSConstants.CODE_ABSENT:
+                case PanelCode.CODE_ABSENT:
                     GeneralFunctions.ReportIncoming("CODE_ABSENT", packet);
                     ParseAbsent(packet);
                     break;
 
-                case TSConstants.CODE_ACKN: // ACK
+                case PanelCode.CODE_ACKN: // ACK
                     GeneralFunctions.ReportIncoming("CODE_ACKN", packet);
                     ParseAckn(packet);
                     break;
 
-                case TSConstants.CODE_CP_NP_DET_ST:
+                case PanelCode.CODE_CP_NP_DET_ST:
                     GeneralFunctions.ReportIncoming("CODE_CP_NP_DET_ST", packet);
                     ShowDetectorDecaShiftButtons(false);
                     ParseNextPreviousServiceTest(packet);
                     break;
 
-                case TSConstants.CODE_CP_CENTR_NAME:
+                case PanelCode.CODE_CP_CENTR_NAME:
                     GeneralFunctions.ReportIncoming("CODE_CP_CENTR_NAME", packet);
                     // The formatted central number is also stored on Protocol, alongside the
                     // label.
@@ -180,7 +180,7 @@ namespace VirtualPanelLib.Pages
                         Protocol.SendAskGroupName(CurrentGroup);
                     break;
 
-                case TSConstants.CODE_CP_ZONE_NAME:
+                case PanelCode.CODE_CP_ZONE_NAME:
                     GeneralFunctions.ReportIncoming("CODE_CP_ZONE_NAME", packet);
                     // Zone and group name replies are each ignored in the other mode, so a stale
                     // reply cannot overwrite the label.
@@ -190,7 +190,7 @@ namespace VirtualPanelLib.Pages
                     ShowZoneSelectButton(true);
                     break;
 
-                case TSConstants.CODE_CP_GROUP_NAME:
+                case PanelCode.CODE_CP_GROUP_NAME:
                     GeneralFunctions.ReportIncoming("CODE_CP_GROUP_NAME", packet);
                     if (!Group) break;
                     mZoneNumber.Text = GeneralFunctions.ParseGroupNumber(packet[6]);
@@ -198,7 +198,7 @@ namespace VirtualPanelLib.Pages
                     ShowZoneSelectButton(true);
                     break;
 
-                case TSConstants.CODE_CP_ST_STATE:
+                case PanelCode.CODE_CP_ST_STATE:
                     GeneralFunctions.ReportIncoming("CODE_CP_ST_STATE", packet);
                     ShowZoneButtons(false);
                     ShowZoneSelectButton(false);
@@ -370,7 +370,7 @@ namespace VirtualPanelLib.Pages
         {
             tos = TestOrServiceItem.Test;
             // Sends the opposite of the current test state, so the button acts as a toggle.
-            Protocol.SendServiceTestState(DGZitem.DGZTD,
+            Protocol.SendServiceTestState(DGZitem.Detector,
                                           TestOrServiceItem.Test,
                                           InTest ? OnOff.Off : OnOff.On,
                                           CurrentDetector,
@@ -382,7 +382,7 @@ namespace VirtualPanelLib.Pages
             tos = TestOrServiceItem.Service;
             // OutOfService is mapped straight through (true gives On). This pairs with the reply
             // encoding below, where 0 in byte 91 means out of service.
-            Protocol.SendServiceTestState(DGZitem.DGZTD,
+            Protocol.SendServiceTestState(DGZitem.Detector,
                                           TestOrServiceItem.Service,
                                           OutOfService ? OnOff.On : OnOff.Off,
                                           CurrentDetector,

@@ -74,7 +74,7 @@ namespace VirtualPanelLib.Pages
             // Byte 4 of the packet holds the command code; any other code is ignored here.
             switch (msg[4])
             {
-                case Consts.CODE_CP_TIME:
+                case (byte)PanelCode.CODE_CP_TIME:
                     // Keeps the clock the panel reports from overwriting values the operator is
                     // still stepping.
                     if (!DateTime.Edit)

@@ -45,7 +45,7 @@ namespace VirtualPanelLib.Pages
             byte code = data[4];
             switch (code)
             {
-                case CommandCodes.CODE_CP_CENTR_NAME:
+                case (byte)PanelCode.CODE_CP_CENTR_NAME:
                     GeneralFunctions.ReportIncoming("CODE_CP_CENTR_NAME", packet);
                     // The central number is also stored in Protocol.CurrentCentralName, so other
                     // pages see the central number here and not the name.
@@ -57,7 +57,7 @@ namespace VirtualPanelLib.Pages
                     Protocol.SendAskZoneName(this.currentZone);
                     break;
 
-                case CommandCodes.CODE_CP_ZONE_NAME:
+                case (byte)PanelCode.CODE_CP_ZONE_NAME:
                     GeneralFunctions.ReportIncoming("CODE_CP_ZONE_NAME", packet);
                     // Zone buttons appear only once a zone name arrives. If the zone is absent,
                     // the buttons stay in their earlier state.
@@ -66,7 +66,7 @@ namespace VirtualPanelLib.Pages
                     this.mZoneName.Text = GeneralFunctions.ParseName(data, 7, 32);
                     break;
 
-                case CommandCodes.CODE_ABSENT:
+                case (byte)PanelCode.CODE_ABSENT:
                     GeneralFunctions.ReportIncoming("CODE_ABSENT", packet);
                     // This is resolved by the last request type, not by the contents of the
                     // packet. If a reply arrives after the user has moved on, it is applied to the
@@ -93,7 +93,7 @@ namespace VirtualPanelLib.Pages
 
                     break;
 
-                case CommandCodes.CODE_CP_DET_NAME:
+                case (byte)PanelCode.CODE_CP_DET_NAME:
                     GeneralFunctions.ReportIncoming("CODE_CP_DET_NAME", packet);
                     this.mDetectorNumber.Text = GeneralFunctions.ParseDetectorNumber(data[6]);
                     this.mDetectorName.Text = GeneralFunctions.ParseName(data, 8, 50);

@@ -81,7 +81,7 @@ namespace VirtualPanelLib.Pages
             // and byte 39 the flags: bit 0 means out of service, bit 1 means in test.
             switch (msg[4])
             {
-                case Consts.CODE_CP_ZONE_NAME:
+                case (byte)PanelCode.CODE_CP_ZONE_NAME:
                     GeneralFunctions.ReportIncoming("CODE_CP_ZONE_NAME", packet);
                     // The number the panel returns replaces the requested one, so the page shows
                     // what the panel actually answered.
@@ -92,7 +92,7 @@ namespace VirtualPanelLib.Pages
                     FillFields();
                     ShowControls(true);
                     break;
-                case Consts.CODE_CP_GROUP_NAME:
+                case (byte)PanelCode.CODE_CP_GROUP_NAME:
                     GeneralFunctions.ReportIncoming("CODE_CP_GROUP_NAME", packet);
                     CurrentGroupNumber = msg[6];
                     CurrentGroupName = GeneralFunctions.ParseName(msg, 7, 32);
@@ -103,7 +103,7 @@ namespace VirtualPanelLib.Pages
                     break;
                 // The panel reports no such item: the requested number is shown with the "Absent"
                 // text and the state controls are hidden.
-                case Consts.CODE_ABSENT:
+                case (byte)PanelCode.CODE_ABSENT:
                     GeneralFunctions.ReportIncoming("CODE_ABSENT", packet);
                     ShowControls(false);
                     if (Group)
@@ -224,14 +224,14 @@ namespace VirtualPanelLib.Pages
         {
             // Asks for the test state opposite to the current one, using item number 0 plus the
             // selected group or zone number.
-            Protocol.SendServiceTestState(Group ? DGZitem.Group : DGZitem.Zone, TestOrServiceItem.TESTE, InTest ? OnOff.Off : OnOff.On, 0, Group ? CurrentGroupNumber : CurrentZoneNumber);
+            Protocol.SendServiceTestState(Group ? DGZitem.Group : DGZitem.Zone, TestOrServiceItem.Test, InTest ? OnOff.Off : OnOff.On, 0, Group ? CurrentGroupNumber : CurrentZoneNumber);
         }
 
         private void SetOutService(object sender, RoutedEventArgs e)
         {
             // Sends OnOff.On when the item is already out of service and Off otherwise; the
             // meaning of On and Off for service state is defined by Protocol.
-            Protocol.SendServiceTestState(Group ? DGZitem.Group : DGZitem.Zone, TestOrServiceItem.SERVICO, OutOfService ? OnOff.On : OnOff.Off, 0, Group ? CurrentGroupNumber : CurrentZoneNumber);
+            Protocol.SendServiceTestState(Group ? DGZitem.Group : DGZitem.Zone, TestOrServiceItem.Service, OutOfService ? OnOff.On : OnOff.Off, 0, Group ? CurrentGroupNumber : CurrentZoneNumber);
         }
 
         private void Back(object sender, RoutedEventArgs e)

@@ -47,7 +47,7 @@ namespace VirtualPanelLib.Pages
             byte[] data = packet.ToArray();
             switch ((int)packet[4])
             {
-                case (int)TSConstants.CODE_CP_LOG_ITEM:
+                case (int)PanelCode.CODE_CP_LOG_ITEM:
                     // A value of 127 in the central byte means no item in that direction. Previous
                     // is left in whatever state the button handler set.
                     if (data[6] == 127)
@@ -76,7 +76,7 @@ namespace VirtualPanelLib.Pages
                         // Bytes 29..34 are read as year, month, day, hour, minute and second.
                         // DateTime throws if any field is out of range, so a year of 0 in byte 29
                         // would fail.
-                        DateTime dt = new DateTime(packet[29], packet[30], packet[31], packet[32], packet[33], packet[34]);
+                        System.DateTime dt = new System.DateTime(packet[29], packet[30], packet[31], packet[32], packet[33], packet[34]);
                         sb.AppendLine(dt.ToShortDateString());
                         sb.AppendLine(dt.ToShortTimeString());
                         this.mLog.Text = sb.ToString();

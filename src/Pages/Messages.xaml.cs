@@ -35,9 +35,9 @@ namespace VirtualPanelLib.Pages
 		/// Alert and category behind each message box, kept so a click can open its details. They
 		/// are null when the box shows no report.
 		/// </summary>
-		Opilib.Alert alertMessageTop;
+		Alert alertMessageTop;
 		Tabs tabMessageTop;
-		Opilib.Alert alertMessageBottom;
+		Alert alertMessageBottom;
 		Tabs tabMessageBottom;
 		#endregion Data members
 
@@ -77,7 +77,7 @@ namespace VirtualPanelLib.Pages
 		/// Switches to the new report's category but keeps the current index. UpdateReports then
 		/// clamps it, so an index of 7 in a list of 3 shows the third report.
 		/// </summary>
-		internal void AddReport(Opilib.Alert alert, Tabs tab)
+		internal void AddReport(Alert alert, Tabs tab)
 		{
 			switch (tab)
 			{
@@ -388,7 +388,7 @@ namespace VirtualPanelLib.Pages
 		/// same layout is repeated in the other Format methods, which differ only in colour and
 		/// line order.
 		/// </summary>
-		private void FormatAlarmMessage(TextBlock bloc, Opilib.Alert alert, int index, int total)
+		private void FormatAlarmMessage(TextBlock bloc, Alert alert, int index, int total)
 		{
 			bloc.Inlines.Clear();
 
@@ -403,7 +403,7 @@ namespace VirtualPanelLib.Pages
 			bloc.Inlines.Add(alert.Description);
 		}
 
-		private void FormatFaultMessage(TextBlock bloc, Opilib.Alert alert, int index, int total)
+		private void FormatFaultMessage(TextBlock bloc, Alert alert, int index, int total)
 		{
 			bloc.Inlines.Clear();
 
@@ -422,7 +422,7 @@ namespace VirtualPanelLib.Pages
 		/// The title line is a localized fixed string, and the alert's Message moves to the last
 		/// line.
 		/// </summary>
-		private void FormatOutOfServiceMessage(TextBlock bloc, Opilib.Alert alert, int index, int total)
+		private void FormatOutOfServiceMessage(TextBlock bloc, Alert alert, int index, int total)
 		{
 			bloc.Inlines.Clear();
 
@@ -439,7 +439,7 @@ namespace VirtualPanelLib.Pages
 			bloc.Inlines.Add(alert.Message);
 		}
 
-		private void FormatInTestMessage(TextBlock bloc, Opilib.Alert alert, int index, int total)
+		private void FormatInTestMessage(TextBlock bloc, Alert alert, int index, int total)
 		{
 			bloc.Inlines.Clear();
 
@@ -460,7 +460,7 @@ namespace VirtualPanelLib.Pages
 		/// The Description is the bold title here and the Message goes on the third line. A zone
 		/// line is added only when ZoneName is not empty.
 		/// </summary>
-		private void FormatGeneralFaultMessage(TextBlock bloc, Opilib.Alert alert, int index, int total)
+		private void FormatGeneralFaultMessage(TextBlock bloc, Alert alert, int index, int total)
 		{
 			bloc.Inlines.Clear();
 
