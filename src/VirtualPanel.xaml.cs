@@ -406,7 +406,7 @@ namespace VirtualPanelLib
                     }
                     break;
                 default:
-                    if ((packet[6] > 0) && (packet[6] < 65) && Protocol.Groups[packet[6]].InUse)
+                    if ((packet[6] > 0) && (packet[6] < 65) && Protocol.Groups[packet[6] - 1].InUse)
                     {
                         SetLed(mLedEvacuation, true);
                     }
@@ -640,9 +640,9 @@ namespace VirtualPanelLib
         }
 
         /// <summary>
-        /// Bytes 6–69 are one status byte per group: bit 0 alarm, 1 error, 2 out of service, 3 in
-        /// test, 4 warning. Bytes 71 and 72 hold the panel-wide flags, so at least 73 bytes are
-        /// needed.
+        /// Byte 6 is the central id and bytes 7–70 are one status byte per group: bit 0 alarm, 1
+        /// error, 2 out of service, 3 in test, 4 warning. Bytes 71 and 72 hold the panel-wide
+        /// flags, so at least 73 bytes are needed.
         /// </summary>
         public void ParseLedState(List<byte> data)
         {
@@ -653,11 +653,11 @@ namespace VirtualPanelLib
             Protocol.CurrentCentralId = data[6];
             for (int groupCount = 0; groupCount < 64; groupCount++)
             {
-                Protocol.Groups[groupCount].Alarm = ((data[6 + groupCount]) & 0x01) == 1;
-                Protocol.Groups[groupCount].Error = ((data[6 + groupCount]) & 0x02) == 2;
-                Protocol.Groups[groupCount].OutOfService = ((data[6 + groupCount]) & 0x04) == 4;
-                Protocol.Groups[groupCount].InTest = ((data[6 + groupCount]) & 0x08) == 8;
-                Protocol.Groups[groupCount].Warning = ((data[6 + groupCount]) & 0x10) == 16;
+                Protocol.Groups[groupCount].Alarm = ((data[7 + groupCount]) & 0x01) == 1;
+                Protocol.Groups[groupCount].Error = ((data[7 + groupCount]) & 0x02) == 2;
+                Protocol.Groups[groupCount].OutOfService = ((data[7 + groupCount]) & 0x04) == 4;
+                Protocol.Groups[groupCount].InTest = ((data[7 + groupCount]) & 0x08) == 8;
+                Protocol.Groups[groupCount].Warning = ((data[7 + groupCount]) & 0x10) == 16;
             }
             byte flag1 = data[71];
             byte flag2 = data[72];
