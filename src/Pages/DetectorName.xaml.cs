@@ -88,6 +88,7 @@ namespace VirtualPanelLib.Pages
                         case RequestType.Detector:
                             this.mDetectorNumber.Text = GeneralFunctions.ParseDetectorNumber(this.currentDetector);
                             this.mDetectorName.Text = GeneralFunctions.GetUIString("Absent");
+                            this.mBtnEditName.Visibility = Visibility.Hidden;
                             break;
                     }
 
@@ -165,6 +166,7 @@ namespace VirtualPanelLib.Pages
                 this.mBtnDetectorPlus10.Visibility = Visibility.Visible;
                 this.mDetectorNumber.Visibility = Visibility.Visible;
                 this.mDetectorName.Visibility = Visibility.Visible;
+                this.mBtnEditName.Visibility = Visibility.Visible;
             }
             else
             {
@@ -174,6 +176,7 @@ namespace VirtualPanelLib.Pages
                 this.mBtnDetectorPlus10.Visibility = Visibility.Hidden;
                 this.mDetectorNumber.Visibility = Visibility.Hidden;
                 this.mDetectorName.Visibility = Visibility.Hidden;
+                this.mBtnEditName.Visibility = Visibility.Hidden;
             }
         }
         
@@ -320,6 +323,21 @@ namespace VirtualPanelLib.Pages
                     VirtualPanel.SetPage(VirtualPanel.DefaultPage);
                     break;
             }
+        }
+
+        /// <summary>
+        /// Open the keypad on the shown detector
+        /// </summary>
+        /// <param name="sender">Event sender object</param>
+        /// <param name="e">Event params</param>
+        private void EditName(object sender, RoutedEventArgs e)
+        {
+            // The detector is handed over through static fields, so they must be set before the
+            // page switch.
+            Keypad.CurrentDetectorName = this.mDetectorName.Text;
+            Keypad.CurrentDetectorNumber = this.currentDetector;
+            Keypad.CurrentZoneNumber = this.currentZone;
+            VirtualPanel.SetPage(PageEnum.Keypad);
         }
 
         /// <summary>
