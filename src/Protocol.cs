@@ -58,11 +58,39 @@ namespace VirtualPanelLib
         }
 
         /// <summary>
+        /// Reads from the link until it closes, handing on each good packet whole.
+        /// </summary>
+        public static void ReadPackets(Stream link, PacketArrivedDelegate arrived)
+        {
+            List<byte> buffer = new List<byte>();
+            byte[] chunk = new byte[256];
+            try
+            {
+                int count;
+                while ((count = link.Read(chunk, 0, chunk.Length)) > 0)
+                {
+                    buffer.AddRange(chunk.Take(count));
+                    List<byte> packet;
+                    while ((packet = CutPacket(buffer)) != null)
+                    {
+                        arrived(packet);
+                    }
+                }
+            }
+            catch (IOException)
+            {
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+        }
+
+        /// <summary>
         /// Takes the next good packet, whole, from the front of the received bytes. Bad packets and
         /// stray bytes before a start byte are reported and dropped. Returns null when the buffer
         /// holds no complete packet yet.
         /// </summary>
-        public static List<byte> CutPacket(List<byte> buffer)
+        private static List<byte> CutPacket(List<byte> buffer)
         {
             while (buffer.Count > 0)
             {
@@ -147,45 +175,19 @@ namespace VirtualPanelLib
                 client = newClient;
                 stream = newStream;
             }
-            Thread reader = new Thread(() => ReadPackets(newStream, context));
+            Thread reader = new Thread(() => ReadPackets(newStream, packet =>
+            {
+                if (context != null)
+                {
+                    context.Post(state => RaisePacketArrived(packet), null);
+                }
+                else
+                {
+                    RaisePacketArrived(packet);
+                }
+            }));
             reader.IsBackground = true;
             reader.Start();
-        }
-
-        /// <summary>
-        /// Reads until the link closes, raising each good packet.
-        /// </summary>
-        private static void ReadPackets(NetworkStream link, SynchronizationContext context)
-        {
-            List<byte> buffer = new List<byte>();
-            byte[] chunk = new byte[256];
-            try
-            {
-                int count;
-                while ((count = link.Read(chunk, 0, chunk.Length)) > 0)
-                {
-                    buffer.AddRange(chunk.Take(count));
-                    List<byte> packet;
-                    while ((packet = CutPacket(buffer)) != null)
-                    {
-                        if (context != null)
-                        {
-                            List<byte> arrived = packet;
-                            context.Post(state => RaisePacketArrived(arrived), null);
-                        }
-                        else
-                        {
-                            RaisePacketArrived(packet);
-                        }
-                    }
-                }
-            }
-            catch (IOException)
-            {
-            }
-            catch (ObjectDisposedException)
-            {
-            }
         }
 
         private static void RaisePacketArrived(List<byte> packet)
