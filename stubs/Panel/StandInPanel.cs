@@ -272,7 +272,7 @@ namespace Panel
                     this.Send(PanelCode.CODE_CP_ACCESS_CODE, new Fields(12).Text(6, 6, this.technicianCode).Data);
                     break;
                 case PanelCode.CODE_SET_ACCESS_CODE:
-                    string code = Text(request, 7, 6);
+                    string code = GeneralFunctions.ParseName(request, 7, 6);
                     if ((AccessLevels)request[6] == AccessLevels.Techn)
                     {
                         this.technicianCode = code;
@@ -290,7 +290,7 @@ namespace Panel
                     detector = this.AskedDetector(request);
                     if (detector != null)
                     {
-                        detector.Name = Text(request, 8, 50);
+                        detector.Name = GeneralFunctions.ParseName(request, 8, 50);
                         this.Send(PanelCode.CODE_ACKN);
                     }
                     break;
@@ -806,11 +806,6 @@ namespace Panel
         private static string AnalogueText(Detector detector)
         {
             return detector.AnalogueValue.ToString("000");
-        }
-
-        private static string Text(byte[] packet, int offset, int length)
-        {
-            return Encoding.ASCII.GetString(packet, offset, length).TrimEnd('\0', ' ');
         }
 
         private static byte[] TimeBytes(DateTime time)
