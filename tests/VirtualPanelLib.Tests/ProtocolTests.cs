@@ -78,16 +78,7 @@ namespace VirtualPanelLib.Tests
         public void PacketsArriveThroughTheContextCurrentAtConnect()
         {
             CountingContext context = new CountingContext();
-            SynchronizationContext before = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(context);
-            try
-            {
-                this.Link();
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(before);
-            }
+            this.Link(context);
 
             this.Write(Protocol.BuildPacket(1, PanelCode.CODE_CP_OK));
 
@@ -95,11 +86,24 @@ namespace VirtualPanelLib.Tests
             Assert.Equal(1, context.Posts);
         }
 
-        private void Link()
+        /// <summary>
+        /// Connects with the given context current; none by default, since xunit's own posts to the
+        /// thread pool in no fixed order.
+        /// </summary>
+        private void Link(SynchronizationContext context = null)
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            Protocol.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            SynchronizationContext before = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                Protocol.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(before);
+            }
             this.farSide = listener.AcceptTcpClient();
             this.farSide.NoDelay = true;
             this.farSide.GetStream().ReadTimeout = 5000;
