@@ -227,16 +227,24 @@ namespace VirtualPanelLib
         /// <summary>
         /// The text as length ASCII bytes, cut off or padded with NUL.
         /// </summary>
-        private static byte[] Text(string text, int length)
+        internal static byte[] Text(string text, int length)
         {
             byte[] bytes = new byte[length];
             Encoding.ASCII.GetBytes(text, 0, Math.Min(text.Length, length), bytes, 0);
             return bytes;
         }
 
-        private static byte Flag(bool on)
+        internal static byte Flag(bool on)
         {
             return on ? (byte)1 : (byte)0;
+        }
+
+        /// <summary>
+        /// The time as year (two digits), month, day, hour, minute and second.
+        /// </summary>
+        internal static byte[] TimeBytes(DateTime time)
+        {
+            return new[] { (byte)(time.Year % 100), (byte)time.Month, (byte)time.Day, (byte)time.Hour, (byte)time.Minute, (byte)time.Second };
         }
 
         #endregion
@@ -384,7 +392,7 @@ namespace VirtualPanelLib
 
         public static void SendNewTime(DateTime date)
         {
-            Send(PanelCode.CODE_NEW_TIME, (byte)(date.Year % 100), (byte)date.Month, (byte)date.Day, (byte)date.Hour, (byte)date.Minute, (byte)date.Second);
+            Send(PanelCode.CODE_NEW_TIME, TimeBytes(date));
         }
 
         public static void SendAskEvacDirect()

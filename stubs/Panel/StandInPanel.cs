@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using VirtualPanelLib;
 
 namespace Panel
@@ -260,7 +259,7 @@ namespace Panel
                     }
                     break;
                 case PanelCode.CODE_CP_TKN_CNTRL_STAT:
-                    this.Send(PanelCode.CODE_CP_TKN_CNTRL_STAT, Flag(this.tokenControl));
+                    this.Send(PanelCode.CODE_CP_TKN_CNTRL_STAT, Protocol.Flag(this.tokenControl));
                     break;
                 case PanelCode.CODE_SET_TKN_CNTRL:
                     this.tokenControl = request[6] == 1;
@@ -495,7 +494,7 @@ namespace Panel
             }
             this.logCursor = found;
             LogEntry item = this.logbook[found];
-            this.Send(PanelCode.CODE_CP_LOG_ITEM, new Fields(150).Put(6, CentralId).Text(7, 21, CentralName).Put(29, TimeBytes(item.Time))
+            this.Send(PanelCode.CODE_CP_LOG_ITEM, new Fields(150).Put(6, CentralId).Text(7, 21, CentralName).Put(29, Protocol.TimeBytes(item.Time))
                 .Text(38, 20, item.Event).Text(91, 59, item.Info).Data);
         }
 
@@ -657,7 +656,7 @@ namespace Panel
 
         private void SendTime()
         {
-            this.Send(PanelCode.CODE_CP_TIME, TimeBytes(DateTime.Now + this.clockOffset));
+            this.Send(PanelCode.CODE_CP_TIME, Protocol.TimeBytes(DateTime.Now + this.clockOffset));
         }
 
         private void SendGroupsInUse()
@@ -701,7 +700,7 @@ namespace Panel
         private void SendServiceTestState(Detector detector)
         {
             this.Send(PanelCode.CODE_CP_ST_STATE, new Fields(96).Put(6, detector.Number, detector.Zone).Text(8, 50, detector.Name).Put(58, detector.Group)
-                .Text(59, 32, this.GroupName(detector.Group)).Put(91, Flag(detector.InService), Flag(detector.InTest)).Text(93, 3, AnalogueText(detector)).Data);
+                .Text(59, 32, this.GroupName(detector.Group)).Put(91, Protocol.Flag(detector.InService), Protocol.Flag(detector.InTest)).Text(93, 3, AnalogueText(detector)).Data);
         }
 
         private void SendDetectorReport(Detector detector, DetectorState state, string message)
@@ -742,8 +741,7 @@ namespace Panel
             /// </summary>
             internal Fields Text(int offset, int length, string text)
             {
-                Encoding.ASCII.GetBytes(text, 0, Math.Min(text.Length, length), this.Data, offset - Protocol.DataOffset);
-                return this;
+                return this.Put(offset, Protocol.Text(text, length));
             }
         }
 
@@ -808,11 +806,6 @@ namespace Panel
             return detector.AnalogueValue.ToString("000");
         }
 
-        private static byte[] TimeBytes(DateTime time)
-        {
-            return new[] { (byte)(time.Year % 100), (byte)time.Month, (byte)time.Day, (byte)time.Hour, (byte)time.Minute, (byte)time.Second };
-        }
-
         private static byte[] Slots(int count, params int[] present)
         {
             byte[] slots = new byte[count];
@@ -826,11 +819,6 @@ namespace Panel
         private static int Bit(int bit, bool on)
         {
             return on ? 1 << bit : 0;
-        }
-
-        private static byte Flag(bool on)
-        {
-            return on ? (byte)1 : (byte)0;
         }
 
         #endregion
