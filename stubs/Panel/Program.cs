@@ -17,7 +17,7 @@ namespace Panel
             TcpListener listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Console.WriteLine("Stand-in panel on 127.0.0.1:{0}", port);
-            Console.WriteLine("Commands: alarm ZONE DETECTOR, fault ZONE DETECTOR, zone ZONE, zoneext ZONE, general FAULTCODE, message TEXT, clear");
+            Console.WriteLine("Commands: alarm ZONE DETECTOR, fault ZONE DETECTOR, zone ZONE, zoneext ZONE, general FAULTCODE, message TEXT, clear, present");
 
             Thread commands = new Thread(() =>
             {

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using VirtualPanelLib;
 
 namespace Panel
@@ -32,6 +33,14 @@ namespace Panel
         private readonly Dictionary<PeriferalType, byte[]> periferals = new Dictionary<PeriferalType, byte[]>();
 
         private TimeSpan clockOffset;
+        /// <summary>
+        /// The minute of the clock in the last CODE_CP_TIME sent.
+        /// </summary>
+        private DateTime sentMinute;
+        /// <summary>
+        /// Looks once a second whether the minute of the clock has changed.
+        /// </summary>
+        private readonly Timer minuteTimer;
         private byte evacHours = 24;
         private byte evacMinutes;
         private bool evacDelayOn;
@@ -76,6 +85,7 @@ namespace Panel
             this.periferals[PeriferalType.PSG] = Slots(8, 1);
             this.periferals[PeriferalType.REDUN] = Slots(1);
             this.periferals[PeriferalType.ZONE] = Slots(16, this.zones.Keys.Select(zone => (int)zone).ToArray());
+            this.minuteTimer = new Timer(state => this.Tick(), null, 1000, 1000);
         }
 
         #region Link
@@ -585,6 +595,9 @@ namespace Panel
                         this.Log(LogbookSelection.All, "Message cleared", string.Empty);
                         this.Send(PanelCode.CODE_CP_MESS, (byte)ConsoleMessage.ResetGeneralMessage);
                         return null;
+                    case "present":
+                        this.Send(PanelCode.CODE_CP_PRESENT);
+                        return null;
                 }
             }
             return "unknown command: " + line;
@@ -656,7 +669,24 @@ namespace Panel
 
         private void SendTime()
         {
-            this.Send(PanelCode.CODE_CP_TIME, Protocol.TimeBytes(DateTime.Now + this.clockOffset));
+            DateTime now = DateTime.Now + this.clockOffset;
+            this.sentMinute = Minute(now);
+            this.Send(PanelCode.CODE_CP_TIME, Protocol.TimeBytes(now));
+        }
+
+        /// <summary>
+        /// Sends the time by itself, while a console is connected, each time the minute of the
+        /// clock changes.
+        /// </summary>
+        private void Tick()
+        {
+            lock (this.gate)
+            {
+                if (this.console != null && Minute(DateTime.Now + this.clockOffset) != this.sentMinute)
+                {
+                    this.SendTime();
+                }
+            }
         }
 
         private void SendGroupsInUse()
@@ -814,6 +844,11 @@ namespace Panel
                 slots[slot - 1] = (byte)PeriferalResult.PRESENT;
             }
             return slots;
+        }
+
+        private static DateTime Minute(DateTime time)
+        {
+            return new DateTime(time.Year, time.Month, time.Day, time.Hour, time.Minute, 0);
         }
 
         private static int Bit(int bit, bool on)
