@@ -669,7 +669,7 @@ namespace Panel
 
         private void SendTime()
         {
-            DateTime now = DateTime.Now + this.clockOffset;
+            DateTime now = this.Clock();
             this.sentMinute = Minute(now);
             this.Send(PanelCode.CODE_CP_TIME, Protocol.TimeBytes(now));
         }
@@ -682,7 +682,7 @@ namespace Panel
         {
             lock (this.gate)
             {
-                if (this.console != null && Minute(DateTime.Now + this.clockOffset) != this.sentMinute)
+                if (this.console != null && Minute(this.Clock()) != this.sentMinute)
                 {
                     this.SendTime();
                 }
@@ -821,9 +821,17 @@ namespace Panel
             return this.groups.TryGetValue(number, out group) ? group.Name : string.Empty;
         }
 
+        /// <summary>
+        /// The panel's clock: the machine's time plus the offset SendNewTime set.
+        /// </summary>
+        private DateTime Clock()
+        {
+            return DateTime.Now + this.clockOffset;
+        }
+
         private void Log(LogbookSelection kind, string text, string info)
         {
-            this.logbook.Add(new LogEntry { Time = DateTime.Now + this.clockOffset, Kind = kind, Event = text, Info = info });
+            this.logbook.Add(new LogEntry { Time = this.Clock(), Kind = kind, Event = text, Info = info });
         }
 
         private static string DetectorText(Detector detector)
