@@ -189,13 +189,13 @@ namespace VirtualPanelLib.Pages
             {
                 case AccessScreenState.Code:
                     // The user code is checked first, so if both codes are equal the level becomes
-                    // User. A wrong code leaves the current level unchanged. While a code is still
-                    // empty, an empty entry matches it.
-                    if (this.mTxtAccessCode.Password == this.ServiceCode)
+                    // User. A wrong code leaves the current level unchanged. A code not loaded yet
+                    // (empty) matches nothing.
+                    if (this.ServiceCode != string.Empty && this.mTxtAccessCode.Password == this.ServiceCode)
                     {
                         Level = AccessLevels.User;
                     }
-                    else if (this.mTxtAccessCode.Password == this.TechnicianCode)
+                    else if (this.TechnicianCode != string.Empty && this.mTxtAccessCode.Password == this.TechnicianCode)
                     {
                         Level = AccessLevels.Techn;
                     }
