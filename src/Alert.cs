@@ -31,6 +31,7 @@ namespace VirtualPanelLib
                 GroupName = this.GroupName,
                 DetectorID = this.DetectorID,
                 ZoneID = this.ZoneID,
+                ZoneName = this.ZoneName,
                 DetailClickable = this.DetailClickable
             };
         }
