@@ -20,10 +20,9 @@ namespace VirtualPanelLib.Pages
         /// </summary>
         internal static byte CurrentZoneNumber;
         /// <summary>
-        /// A 1-based index into reports, where 0 means none is shown. Being a byte limits it to
-        /// 255; a 256th report makes byte.Parse throw.
+        /// A 1-based index into reports, where 0 means none is shown.
         /// </summary>
-        private static byte CurrentReportnumber;
+        private static int CurrentReportnumber;
 
         /// <summary>
         /// Reports build up for the life of the page and are never cleared by Show, Start or a zone
@@ -75,7 +74,7 @@ namespace VirtualPanelLib.Pages
                                                    GeneralFunctions.ParseAnalogueValue(new byte[] { bytes[91], bytes[92], bytes[93] })));
                     // Each new report jumps the view to the newest one. With 3 reports stored, the
                     // index becomes 3.
-                    CurrentReportnumber = byte.Parse(reports.Count.ToString());
+                    CurrentReportnumber = reports.Count;
                     UpdateReports();
                     ShowDetectorData(true);
                     break;
