@@ -48,16 +48,15 @@ namespace VirtualPanelLib.Pages
                     buildertext83.AppendLine(packet[6].ToString());
 
                     StringBuilder buildername83 = new StringBuilder();
-                    // Bytes 8 up to 57 are appended as decimal numbers, one after another, without
-                    // any separator.
+                    // Bytes 8 up to 57 hold the name as ASCII characters, padded at the end.
                     for (int j = 8; j < 58; j++)
                     {
-                        buildername83.Append(packet[j]);
+                        buildername83.Append((char)packet[j]);
                     }
 
-                    buildertext83.AppendLine(buildername83.ToString());
-                    // Byte 57 is also the last byte of the preceding loop, so it shows up twice.
-                    buildertext83.Append(packet[57]);
+                    buildertext83.AppendLine(buildername83.ToString().TrimEnd(GeneralFunctions.TrimChars()));
+                    // Byte 58, just after the name, is the detector type.
+                    buildertext83.Append(packet[58]);
 
                     MessageBox.Show(buildertext83.ToString(), string.Empty, MessageBoxButton.OK, MessageBoxImage.Information);
                     break;
@@ -100,10 +99,10 @@ namespace VirtualPanelLib.Pages
                     StringBuilder buildername126 = new StringBuilder();
                     for (int j = 8; j < 58; j++)
                     {
-                        buildername126.Append(packet[j]);
+                        buildername126.Append((char)packet[j]);
                     }
 
-                    buildertext126.AppendLine(buildername126.ToString());
+                    buildertext126.AppendLine(buildername126.ToString().TrimEnd(GeneralFunctions.TrimChars()));
                     // Byte 124 lies after all three byte ranges below, but it is printed before
                     // them.
                     buildertext126.AppendLine(packet[124].ToString());
@@ -113,18 +112,18 @@ namespace VirtualPanelLib.Pages
                     // are skipped.
                     for (int j = 58; j < 90; j++)
                     {
-                        buildername126.Append(packet[j]);
+                        buildername126.Append((char)packet[j]);
                     }
 
-                    buildertext126.AppendLine(buildername126.ToString());
+                    buildertext126.AppendLine(buildername126.ToString().TrimEnd(GeneralFunctions.TrimChars()));
 
                     buildername126.Clear();
                     for (int j = 92; j < 124; j++)
                     {
-                        buildername126.Append(packet[j]);
+                        buildername126.Append((char)packet[j]);
                     }
 
-                    buildertext126.AppendLine(buildername126.ToString());
+                    buildertext126.AppendLine(buildername126.ToString().TrimEnd(GeneralFunctions.TrimChars()));
 
                     MessageBox.Show(buildertext126.ToString(), GeneralFunctions.GetUIString("Detector"), MessageBoxButton.OK, MessageBoxImage.Information);
 
