@@ -130,7 +130,7 @@ namespace VirtualPanelLib.Pages
                     GeneralFunctions.ReportIncoming("CODE_CP_ZONE_NAME", packet);
 
                     this.mZoneNumber.Text = GeneralFunctions.ParseZoneNumber(data[6]);
-                    this.mZoneName.Text = GeneralFunctions.ParseName(data, 7, 32);
+                    this.mZoneName.Text = ZoneName = GeneralFunctions.ParseName(data, 7, 32);
 
                     this.ShowZoneButtons(false);
 
@@ -360,6 +360,8 @@ namespace VirtualPanelLib.Pages
             {
                 DetectorID = 126;
             }
+
+            Protocol.SendAskServiceTestState(DetectorID, ZoneID);
         }
         private void IncrementDetector(object sender, RoutedEventArgs e)
         {
@@ -369,6 +371,8 @@ namespace VirtualPanelLib.Pages
             {
                 DetectorID = 1;
             }
+
+            Protocol.SendAskServiceTestState(DetectorID, ZoneID);
         }
         private void Decrement10Detector(object sender, RoutedEventArgs e)
         {
@@ -380,6 +384,8 @@ namespace VirtualPanelLib.Pages
             {
                 DetectorID = 126;
             }
+
+            Protocol.SendAskServiceTestState(DetectorID, ZoneID);
         }
         private void Increment10Detector(object sender, RoutedEventArgs e)
         {
@@ -390,6 +396,8 @@ namespace VirtualPanelLib.Pages
             {
                 DetectorID = 1;
             }
+
+            Protocol.SendAskServiceTestState(DetectorID, ZoneID);
         }
         private void SetOutService(object sender, RoutedEventArgs e)
         {
@@ -398,8 +406,8 @@ namespace VirtualPanelLib.Pages
             if (AccessCode.Level > 0)
             {
                 // The requested state is the opposite of the displayed one: "No" out of service
-                // sends On. The check compares localized text, so it depends on the label being
-                // set from the same UI string.
+                // sends Off, which takes the detector out of service. The check compares localized
+                // text, so it depends on the label being set from the same UI string.
                 Protocol.SendServiceTestState(DGZitem.Detector, TestOrServiceItem.Service,
                     this.mOutService.Content.ToString() == GeneralFunctions.GetUIString("No") ? OnOff.Off : OnOff.On, DetectorID, ZoneID);
             }
