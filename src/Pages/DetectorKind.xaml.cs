@@ -121,6 +121,8 @@ namespace VirtualPanelLib.Pages
                             mDetectorName.Text = GeneralFunctions.GetUIString("Absent");
                             mDetectorType.Text = string.Empty;
                             ShowEditbutton(false);
+                            ShowZoneButtons(false);
+                            ShowDetectorControls(true);
                             break;
                     }
                     break;

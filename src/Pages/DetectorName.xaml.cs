@@ -88,6 +88,8 @@ namespace VirtualPanelLib.Pages
                         case RequestType.Detector:
                             this.mDetectorNumber.Text = GeneralFunctions.ParseDetectorNumber(this.currentDetector);
                             this.mDetectorName.Text = GeneralFunctions.GetUIString("Absent");
+                            this.ShowZoneButtons(false);
+                            this.ShowDetectorControls(true);
                             this.mBtnEditName.Visibility = Visibility.Hidden;
                             break;
                     }
