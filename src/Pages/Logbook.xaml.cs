@@ -48,12 +48,17 @@ namespace VirtualPanelLib.Pages
             switch ((int)packet[4])
             {
                 case (int)PanelCode.CODE_CP_LOG_ITEM:
-                    // A value of 127 in the central byte means no item in that direction. Previous
-                    // is left in whatever state the button handler set.
+                    // A value of 127 in the central byte means no item in that direction. The
+                    // counter steps back to the last item reached, and Previous leads back from it.
                     if (data[6] == 127)
                     {
                         this.mLog.Text = GeneralFunctions.GetUIString("NoMessages");
                         ShowNextButton(false);
+                        if (currentMessageID > 1)
+                        {
+                            currentMessageID--;
+                        }
+                        ShowPreviousButton(currentMessageID > 1);
                     }
                     else 
                     {
