@@ -26,8 +26,6 @@ namespace VirtualPanelLib.Pages
         {
             InitializeComponent();
             packetDelegate = Protocol_PacketArrived;
-            // Show does not reset this field. If the page is hidden before the chain reaches ZONE,
-            // the next Show resumes from the group that was pending.
             currentPeriferalType = PeriferalType.LCD_CP_RP;
         }
         #endregion
@@ -55,8 +53,9 @@ namespace VirtualPanelLib.Pages
             ShowPowerSupplyGuards(false);
             ShowRedundancy(false);
             ShowNets(false);
-            // Starts the chain LCD_CP_RP, REL, PR, PSG, REDUN, ZONE. Each reply handler sends the
-            // next request.
+            // Starts the chain LCD_CP_RP, REL, PR, PSG, REDUN, ZONE from its first group, also
+            // when the page was hidden mid-way. Each reply handler sends the next request.
+            currentPeriferalType = PeriferalType.LCD_CP_RP;
             Protocol.SendAskPeriferals(currentPeriferalType);
         }
 
