@@ -104,8 +104,7 @@ namespace VirtualPanelLib
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
             UserActiveCounter = 0;
             // The worker only sleeps. RunWorkerCompleted does the inactivity counting and then
-            // restarts the worker, so this loop ticks about every 200 ms for as long as the window
-            // lives.
+            // restarts the worker, so this loop ticks about every 200 ms until the window closes.
             worker.RunWorkerAsync();
         }
 
@@ -220,6 +219,18 @@ namespace VirtualPanelLib
         {
             Protocol.SendVirtConsole(false);
             base.OnClosing(e);
+        }
+
+        /// <summary>
+        /// Lets go of the static events and stops the inactivity loop, so the closed window is
+        /// released.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            Protocol.PacketArrived -= Protocol_PacketArrived;
+            AccessCode.OnAccessChanged -= AccessCode_OnAccessChanged;
+            worker.RunWorkerCompleted -= worker_RunWorkerCompleted;
+            base.OnClosed(e);
         }
 
         /// <summary>
@@ -435,8 +446,8 @@ namespace VirtualPanelLib
             {
                 al.Description = string.Format("{3}\n{0} nr {1} : {2}",
                                                 GeneralFunctions.GetUIString("Group"),
-                                                packet[98],
-                                                Encoding.ASCII.GetString(packet, 99, 32).TrimEnd(GeneralFunctions.TrimChars()),
+                                                packet[99],
+                                                Encoding.ASCII.GetString(packet, 100, 32).TrimEnd(GeneralFunctions.TrimChars()),
                                                 Encoding.ASCII.GetString(packet, 100, 32).TrimEnd(GeneralFunctions.TrimChars()));
             }
             else
@@ -673,7 +684,7 @@ namespace VirtualPanelLib
             VirtualPanel.SkipIndicatorsReset = false;
             SetLed(mLedSystemFault, (flag2 & 0x08) == 8);
             SetLed(mLedInTest, (flag1 & 0x02) == 2);
-            SetLed(mLedInUse, !((flag1 & 0xfe) == 1));
+            SetLed(mLedInUse, !((flag1 & 0x01) == 1));
             SetLed(mLedOutService, (flag1 & 0x01) == 1);
             // Sirens out of service takes priority over sirens fault when both bits are set. With
             // neither bit set, the siren LED and its text are cleared.
