@@ -69,8 +69,8 @@ namespace VirtualPanelLib.Pages
         private void Back(object sender, RoutedEventArgs e)
         {
             // In normal mode the detector grid shows which level is active. In filtered modes the
-            // single-step buttons are the indicator instead, since ParseNextPreviousServiceTest
-            // hides the grid when it reaches the end of the list.
+            // zone buttons are the indicator instead, since ParseNextPreviousServiceTest hides the
+            // grid and the step buttons when it reaches the end of the list.
             if (!ByOutOfService && !ByInTest)
             {
                 if (this.mDetGrid.Visibility == Visibility.Hidden)
@@ -90,7 +90,7 @@ namespace VirtualPanelLib.Pages
                 }
             }
             else{
-                if (this.mBtnDetectorMin.Visibility == Visibility.Hidden)
+                if (this.mBtnZoneMin.Visibility == Visibility.Visible)
                 {
                     ResetFields();
                     CurrentZone = 0;
@@ -122,9 +122,10 @@ namespace VirtualPanelLib.Pages
             if (CurrentZone > 0 && CurrentDetector > 0)
             {
                 ShowZoneButtons(true);
+                request = RequestType.Central;
                 mCentralNumber.Text = GeneralFunctions.ParseCentralNumber(Protocol.CurrentCentralId);
                 mCentralName.Text = CurrentCentralName;
-                mZoneNumber.Text = GeneralFunctions.ParseZoneNumber(CurrentGroup);
+                mZoneNumber.Text = Group ? GeneralFunctions.ParseGroupNumber(CurrentGroup) : GeneralFunctions.ParseZoneNumber(CurrentZone);
                 mZoneName.Text = CurrentGroupName;
                 mDetectorNumber.Text = GeneralFunctions.ParseDetectorNumber(CurrentDetector);
                 mDetectorName.Text = CurrentDetectorName;

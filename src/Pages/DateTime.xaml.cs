@@ -17,7 +17,7 @@ namespace VirtualPanelLib.Pages
     {
         /// <summary>
         /// Keeps a month-to-length table so the day buttons can wrap inside the current month; the
-        /// February entry is fixed once here from today's year, not from the year being edited.
+        /// day buttons set the February entry again from the year being edited.
         /// </summary>
         public DateTime()
         {
@@ -115,6 +115,7 @@ namespace VirtualPanelLib.Pages
         void DayUp(object sender, RoutedEventArgs e)
         {
             Edit = true;
+            daysInAMonth[2] = System.DateTime.DaysInMonth(Clock.Year, 2);
             // Wraps from the last day back to day 1 of the same month; on 30 April, AddDays(1 -
             // 30) gives 1 April.
             if (Clock.Day == daysInAMonth[Clock.Month])
@@ -131,12 +132,11 @@ namespace VirtualPanelLib.Pages
         void DayDown(object sender, RoutedEventArgs e)
         {
             Edit = true;
+            daysInAMonth[2] = System.DateTime.DaysInMonth(Clock.Year, 2);
             // Wraps from day 1 to the last day of the month; on 1 April, AddDays(30 - 1) gives 30
             // April.
             if (Clock.Day == 1)
             {
-                // The table's February length is used even when the edited year differs, so the
-                // resulting day can land in March.
                 Clock = Clock.AddDays(daysInAMonth[Clock.Month] - 1);
             }
             else

@@ -107,6 +107,9 @@ namespace VirtualPanelLib.Pages
                         this.mEvacDirect.Content = GeneralFunctions.GetUIString("None");
                         this.hour = 0;
                         this.minutes = 0;
+
+                        this.lblHour.Content = this.hour.ToString();
+                        this.lblMinutes.Content = this.minutes.ToString();
                     }
                     else
                     {

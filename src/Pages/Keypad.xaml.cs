@@ -72,6 +72,7 @@ namespace VirtualPanelLib.Pages {
                         // Packet type 1 ends the edit: the typed name becomes the shown name and
                         // the page returns to DetectorName.
                         keypadstate = KeypadState.Nominal;
+                        DisplayKeys();
 
                         mName.Text = mNewName.Text;
                         mNewName.Text = string.Empty;
@@ -220,9 +221,9 @@ namespace VirtualPanelLib.Pages {
         }
 
         private void Cancel(object sender, RoutedEventArgs e) {
-            // Reset so the next visit starts on lower-case keys. The captions are only redrawn by
-            // DisplayKeys, so they may still show the old mode until Shift or ?123 is pressed.
+            // Reset so the next visit starts on lower-case keys, and redraw the captions to match.
             keypadstate = KeypadState.Nominal;
+            DisplayKeys();
             mNewName.Text = string.Empty;
             VirtualPanel.SetPage(PageEnum.DetectorName);
         }
