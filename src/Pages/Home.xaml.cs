@@ -47,15 +47,8 @@ namespace VirtualPanelLib.Pages
                     buildertext83.Append(GeneralFunctions.GetUIString("Detector"));
                     buildertext83.AppendLine(packet[6].ToString());
 
-                    StringBuilder buildername83 = new StringBuilder();
-                    // Bytes 8 up to 57 hold the name as ASCII characters, padded at the end.
-                    for (int j = 8; j < 58; j++)
-                    {
-                        buildername83.Append((char)packet[j]);
-                    }
-
-                    buildertext83.AppendLine(buildername83.ToString().TrimEnd(GeneralFunctions.TrimChars()));
-                    // Byte 58, just after the name, is the detector type.
+                    // Bytes 8 up to 57 hold the name, and byte 58, just after it, the detector type.
+                    buildertext83.AppendLine(GeneralFunctions.ParseName(packet.ToArray(), 8, 50));
                     buildertext83.Append(packet[58]);
 
                     MessageBox.Show(buildertext83.ToString(), string.Empty, MessageBoxButton.OK, MessageBoxImage.Information);
@@ -96,34 +89,16 @@ namespace VirtualPanelLib.Pages
                     buildertext126.Append(" ");
                     buildertext126.AppendLine(packet[6].ToString());
 
-                    StringBuilder buildername126 = new StringBuilder();
-                    for (int j = 8; j < 58; j++)
-                    {
-                        buildername126.Append((char)packet[j]);
-                    }
-
-                    buildertext126.AppendLine(buildername126.ToString().TrimEnd(GeneralFunctions.TrimChars()));
+                    byte[] data126 = packet.ToArray();
+                    buildertext126.AppendLine(GeneralFunctions.ParseName(data126, 8, 50));
                     // Byte 124 lies after all three byte ranges below, but it is printed before
                     // them.
                     buildertext126.AppendLine(packet[124].ToString());
 
-                    buildername126.Clear();
                     // Bytes 58 to 89 and then 92 to 123 form the next two fields; bytes 90 and 91
                     // are skipped.
-                    for (int j = 58; j < 90; j++)
-                    {
-                        buildername126.Append((char)packet[j]);
-                    }
-
-                    buildertext126.AppendLine(buildername126.ToString().TrimEnd(GeneralFunctions.TrimChars()));
-
-                    buildername126.Clear();
-                    for (int j = 92; j < 124; j++)
-                    {
-                        buildername126.Append((char)packet[j]);
-                    }
-
-                    buildertext126.AppendLine(buildername126.ToString().TrimEnd(GeneralFunctions.TrimChars()));
+                    buildertext126.AppendLine(GeneralFunctions.ParseName(data126, 58, 32));
+                    buildertext126.AppendLine(GeneralFunctions.ParseName(data126, 92, 32));
 
                     MessageBox.Show(buildertext126.ToString(), GeneralFunctions.GetUIString("Detector"), MessageBoxButton.OK, MessageBoxImage.Information);
 
