@@ -444,10 +444,9 @@ namespace VirtualPanelLib
             // so the group number and name are shown instead.
             if (packet[47] == 0)
             {
-                al.Description = string.Format("{3}\n{0} nr {1} : {2}",
+                al.Description = string.Format("{2}\n{0} nr {1} : {2}",
                                                 GeneralFunctions.GetUIString("Group"),
                                                 packet[99],
-                                                Encoding.ASCII.GetString(packet, 100, 32).TrimEnd(GeneralFunctions.TrimChars()),
                                                 Encoding.ASCII.GetString(packet, 100, 32).TrimEnd(GeneralFunctions.TrimChars()));
             }
             else
