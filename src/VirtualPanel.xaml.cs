@@ -250,64 +250,64 @@ namespace VirtualPanelLib
 
             switch (packet[4])
             {
-                case 0x79: //121
+                case (byte)PanelCode.CODE_CP_START_UPLOAD_BACKUP:
                     GeneralFunctions.ReportIncoming("CODE_CP_START_UPLOAD_BACKUP", packet);
                     // Upload-backup start and stop packets set our address from the sender byte.
                     // Later packets are acknowledged only when they match it.
                     Protocol.ADDRESS = packet[2];
                     break;
-                case 0x7a: //122
+                case (byte)PanelCode.CODE_CP_STOP_UPLOAD_BACKUP:
                     GeneralFunctions.ReportIncoming("CODE_CP_STOP_UPLOAD_BACKUP", packet);
                     Protocol.ADDRESS = packet[2];
                     break;
-                case 0x10: //16
+                case (byte)PanelCode.CODE_CP_TIME:
                     GeneralFunctions.ReportIncoming("CODE_CP_TIME", packet);
                     ParseDateTime(packet);
                     break;
-                case 0x05: //5
+                case (byte)PanelCode.CODE_CP_OK:
                     GeneralFunctions.ReportIncoming("CODE_CP_OK", packet);
                     break;
-                case 0x18: //24
+                case (byte)PanelCode.CODE_CP_GEN_INFO:
                     GeneralFunctions.ReportIncoming("CODE_CP_GEN_INFO", packet);
                     ParseGenInfo(packet);
                     break;
-                case 0x14: //20
+                case (byte)PanelCode.CODE_CP_LANGUAGE:
                     GeneralFunctions.ReportIncoming("CODE_CP_LANGUAGE", packet);
                     if (packet.Count > 6)
                     {
                         ParseLanguage(packet[6]);
                     }
                     break;
-                case 0x76: //118
+                case (byte)PanelCode.CODE_CP_SET_GRP_IN_USE:
                     GeneralFunctions.ReportIncoming("CODE_CP_SET_GRP_IN_USE", packet);
                     ParseGroupsInUse(packet);
                     break;
-                case 0x46: //70
+                case (byte)PanelCode.CODE_CP_EVACUATION_OFF:
                     GeneralFunctions.ReportIncoming("CODE_CP_EVACUATION_OFF", packet);
                     SetLed(mLedEvacuation, false);
                     break;
-                case 0x22: //34
+                case (byte)PanelCode.CODE_CP_REPORT_GEN:
                     GeneralFunctions.ReportIncoming("CODE_CP_REPORT_GEN", packet);
                     GeneralFunctions.ReportPacket(packet.ToArray());
                     ParseGeneralReport(packet);
                     break;
-                case 0x47: //71
+                case (byte)PanelCode.CODE_CP_EVACUATION_ON:
                     GeneralFunctions.ReportIncoming("CODE_CP_EVACUATION_ON", packet);
                     ParseEvacuationOn(packet);
                     break;
-                case 0x43: //67
+                case (byte)PanelCode.CODE_CP_EVAC_DELAY_ON:
                     GeneralFunctions.ReportIncoming("CODE_CP_EVAC_DELAY_ON", packet);
                     EvacDelayed(true);
                     break;
-                case 0x42: //66
+                case (byte)PanelCode.CODE_CP_EVAC_DELAY_OFF:
                     GeneralFunctions.ReportIncoming("CODE_CP_EVAC_DELAY_OFF", packet);
                     EvacDelayed(false);
                     break;
-                case 0x1d: //29
+                case (byte)PanelCode.CODE_CP_REPORT_ZONE_EXT:
                     GeneralFunctions.ReportIncoming("CODE_CP_REPORT_ZONE_EXT", packet);
                     ParseZoneReportExt(packet);
                     break;
-                case 0x1f: //31
+                case (byte)PanelCode.CODE_CP_REPORT_DET_EXT:
                     // Detector reports whose state byte is 41 to 44 are neither shown nor logged,
                     // and neither are packets too short to contain byte 27.
                     if (packet.Count > 27 && packet[27] != 41)
@@ -326,25 +326,25 @@ namespace VirtualPanelLib
                         }
                     }
                     break;
-                case 0x21: //33
+                case (byte)PanelCode.CODE_CP_REPORT_ZONE:
                     GeneralFunctions.ReportIncoming("CODE_CP_REPORT_ZONE", packet);
                     GeneralFunctions.ReportPacket(packet.ToArray());
                     ParseZoneReport(packet);
                     break;
-                case 0x33: //51
+                case (byte)PanelCode.CODE_CP_LED_STATE:
                     GeneralFunctions.ReportIncoming("CODE_CP_LED_STATE", packet);
                     ParseLedState(packet);
                     break;
-                case 0x25: //37
+                case (byte)PanelCode.CODE_CP_GROUP_STATUS:
                     GeneralFunctions.ReportIncoming("CODE_CP_GROUP_STATUS", packet);
                     GeneralFunctions.ReportPacket(packet.ToArray());
                     ParseGroupStatus(packet);
                     break;
-                case 0x15: //21
+                case (byte)PanelCode.CODE_CP_MESS:
                     GeneralFunctions.ReportIncoming("CODE_CP_MESS", packet);
                     ParseConsoleMessage(packet);
                     break;
-                case 0x41: //65
+                case (byte)PanelCode.CODE_CP_RESET:
                     GeneralFunctions.ReportIncoming("CODE_CP_RESET", packet);
                     // After a panel reset all indicators are cleared. SkipIndicatorsReset makes
                     // the next LED-state packet leave Fire, Evacuation and Fault off, so the
@@ -365,9 +365,9 @@ namespace VirtualPanelLib
                     VirtualPanel.GetPage<Messages>(PageEnum.Messages).Reset();
                     SetPage(PageEnum.Home);
                     break;
-                case 0x40: //64
-                    // Code 64 only turns the Silence button yellow. It is still acknowledged below
-                    // when addressed to us.
+                case (byte)PanelCode.CODE_CP_SILENCE:
+                    // CODE_CP_SILENCE only turns the Silence button yellow. It is still
+                    // acknowledged below when addressed to us.
                     mBtnSilence.Style = (Style)FindResource("SideButtonYellow");
                     break;
                 default:

@@ -52,7 +52,7 @@ namespace VirtualPanelLib.Pages
 
             switch (hdrCommand)
             {
-                case 0x36:  //Analgoue Val
+                case (byte)PanelCode.CODE_CP_ZONE_ANVAL:
                     // Byte 7 picks the scale: 1 means XP values are shown as sent, anything else
                     // is treated as MD and doubled.
                     DetType = packet[7] == 1 ? DetectorType.XP : DetectorType.MD;

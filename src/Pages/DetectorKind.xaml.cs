@@ -26,7 +26,7 @@ namespace VirtualPanelLib.Pages
         private byte currentDetectorType;
 
         /// <summary>
-        /// Records which question was sent last, so a bare "absent" reply (code 3) can be shown
+        /// Records which question was sent last, so a bare CODE_ABSENT reply can be shown
         /// against the central, the zone or the detector.
         /// </summary>
         private RequestType request;
@@ -70,7 +70,7 @@ namespace VirtualPanelLib.Pages
             // for each code.
             switch (bytes[4])
             {
-                case 81:
+                case (byte)PanelCode.CODE_CP_CENTR_NAME:
                     GeneralFunctions.ReportIncoming("CODE_CP_CENTR_NAME", packet);
                     // The parsed central number is also stored on Protocol, so other pages can
                     // read it.
@@ -81,13 +81,13 @@ namespace VirtualPanelLib.Pages
                     request = RequestType.Zone;
                     Protocol.SendAskZoneName(currentZone);
                     break;
-                case 85:
+                case (byte)PanelCode.CODE_CP_ZONE_NAME:
                     GeneralFunctions.ReportIncoming("CODE_CP_ZONE_NAME", packet);
                     ShowZoneButtons(true);
                     mZoneNumber.Text = GeneralFunctions.ParseZoneNumber(bytes[6]);
                     mZoneName.Text = GeneralFunctions.ParseName(bytes, 7, 32);
                     break;
-                case 83:
+                case (byte)PanelCode.CODE_CP_DET_NAME:
                     GeneralFunctions.ReportIncoming("CODE_CP_DET_NAME", packet);
                     mDetectorNumber.Text = GeneralFunctions.ParseDetectorNumber(bytes[6]);
                     mDetectorName.Text = GeneralFunctions.ParseName(bytes, 8, 50);
@@ -102,10 +102,10 @@ namespace VirtualPanelLib.Pages
                     ShowZoneButtons(false);
                     ShowDetectorControls(true);
                     break;
-                case 3:
+                case (byte)PanelCode.CODE_ABSENT:
                     GeneralFunctions.ReportIncoming("CODE_ABSENT", packet);
-                    // Code 3 carries no number, so the number that was asked for is shown from
-                    // local state.
+                    // CODE_ABSENT carries no number, so the number that was asked for is shown
+                    // from local state.
                     switch (request)
                     {
                         case RequestType.Central:

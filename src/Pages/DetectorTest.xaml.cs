@@ -46,15 +46,15 @@ namespace VirtualPanelLib.Pages
             // Byte 4 holds the reply code; the payload offsets depend on it.
             switch (packet[4])
             {
-                case 81:
+                case (byte)PanelCode.CODE_CP_CENTR_NAME:
                     GeneralFunctions.ReportIncoming("CODE_CP_CENTR_NAME", packet);
                     Protocol.CurrentCentralName = mCentralNumber.Text = GeneralFunctions.ParseCentralNumber(bytes[6]);
                     mCentralName.Text = GeneralFunctions.ParseName(bytes, 7, 20);
-                    // Unlike DetectorKind, no request state is tracked here. Code 3 is always
+                    // Unlike DetectorKind, no request state is tracked here. CODE_ABSENT is always
                     // taken to mean the zone is absent.
                     Protocol.SendAskZoneName(CurrentZoneNumber);                    
                     break;
-                case 85:
+                case (byte)PanelCode.CODE_CP_ZONE_NAME:
                     GeneralFunctions.ReportIncoming("CODE_CP_ZONE_NAME", packet);
                     mNetNumber.Text = GeneralFunctions.ParseZoneNumber(bytes[6]);
                     mNetName.Text = GeneralFunctions.ParseName(bytes, 7, 32);
@@ -63,7 +63,7 @@ namespace VirtualPanelLib.Pages
                     btnStart.Visibility = System.Windows.Visibility.Visible;
                     btnStop.Visibility = System.Windows.Visibility.Visible;
                     break;
-                case 36:
+                case (byte)PanelCode.CODE_CP_REPORT_DET_TEST:
                     GeneralFunctions.ReportIncoming("CODE_CP_REPORT_DET_TEST", packet);
                     // Fields sit back to back: detector byte 6, name 8..57, group byte 58, group
                     // name 59..90, analogue value 91..93.
@@ -78,7 +78,7 @@ namespace VirtualPanelLib.Pages
                     UpdateReports();
                     ShowDetectorData(true);
                     break;
-                case 3:
+                case (byte)PanelCode.CODE_ABSENT:
                     GeneralFunctions.ReportIncoming("CODE_ABSENT", packet);
                     ShowDetectorData(false);
                     mNetNumber.Text = GeneralFunctions.ParseZoneNumber(DetectorTest.CurrentZoneNumber);

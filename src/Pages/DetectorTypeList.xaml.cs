@@ -73,11 +73,11 @@ namespace VirtualPanelLib.Pages
         private void Protocol_PacketArrived(List<byte> packet)
         {
             var apac = packet.ToArray();
-            // Byte 4 is the packet code; only code 1, an acknowledgement, is handled and
+            // Byte 4 is the packet code; only CODE_ACKN, an acknowledgement, is handled and
             // everything else is ignored.
             switch (apac[4])
             {
-                case 1:
+                case (byte)PanelCode.CODE_ACKN:
                     GeneralFunctions.ReportIncoming("CODE_ACKN",
                                                     packet);
                     // The page is left only once the panel acknowledges, not when Enter is

@@ -36,13 +36,13 @@ namespace VirtualPanelLib.Pages
 
         private void Protocol_PacketArrived(List<byte> packet)
         {
-            // Byte 4 is the reply code; 83 and 126 are detector replies and 41 is relay state,
-            // each shown in a message box.
+            // Byte 4 is the reply code; the detector name, relay state and detector zone name
+            // replies are each shown in a message box.
             byte code = packet[4];
 
             switch (code)
             {
-                case 83:
+                case (byte)PanelCode.CODE_CP_DET_NAME:
                     StringBuilder buildertext83 = new StringBuilder();
                     buildertext83.Append(GeneralFunctions.GetUIString("Detector"));
                     buildertext83.AppendLine(packet[6].ToString());
@@ -53,7 +53,7 @@ namespace VirtualPanelLib.Pages
 
                     MessageBox.Show(buildertext83.ToString(), string.Empty, MessageBoxButton.OK, MessageBoxImage.Information);
                     break;
-                case 41:
+                case (byte)PanelCode.CODE_CP_RELAIS_STATE:
                     StringBuilder buildertext41 = new StringBuilder();
                     buildertext41.Append(GeneralFunctions.GetUIString("RelaisState"));
                     buildertext41.Append(" : ");
@@ -83,7 +83,7 @@ namespace VirtualPanelLib.Pages
 
                     MessageBox.Show(buildertext41.ToString(), GeneralFunctions.GetUIString("RelaisState"), MessageBoxButton.OK, MessageBoxImage.Information);
                     break;
-                case 126:
+                case (byte)PanelCode.CODE_CP_DET_ZONE_NAME:
                     StringBuilder buildertext126 = new StringBuilder();
                     buildertext126.Append(GeneralFunctions.GetUIString("Detector"));
                     buildertext126.Append(" ");

@@ -87,8 +87,8 @@ namespace VirtualPanelLib.Pages
         }
 
         /// <summary>
-        /// Only reply code 93 is handled; other codes fall through unchanged. Byte 4 holds the
-        /// reply code, and the hour and minutes are read from bytes 6 and 7.
+        /// Only CODE_CP_EVAC_DIRECT is handled; other codes fall through unchanged. Byte 4 holds
+        /// the reply code, and the hour and minutes are read from bytes 6 and 7.
         /// </summary>
         private void Protocol_PacketArrived(List<byte> packet)
         {
@@ -96,7 +96,7 @@ namespace VirtualPanelLib.Pages
 
             switch (code)
             {
-                case 93:
+                case (byte)PanelCode.CODE_CP_EVAC_DIRECT:
                     GeneralFunctions.ReportIncoming("CODE_CP_EVAC_DIRECT", packet);
 
                     // An hour of 24 lies outside the editor's 0 to 23 range and means the delay is

@@ -19,7 +19,7 @@ namespace VirtualPanelLib.Pages {
         /// </summary>
         static List<KeypadMask> keymasks;
         /// <summary>
-        /// Static state is shared across instances; Cancel and a type-1 packet reset it to Nominal.
+        /// Static state is shared across instances; Cancel and a CODE_ACKN reset it to Nominal.
         /// </summary>
         static KeypadState keypadstate;
 
@@ -68,9 +68,9 @@ namespace VirtualPanelLib.Pages {
             byte type = packet[4];
 
             switch (type) {
-                case 1: {
-                        // Packet type 1 ends the edit: the typed name becomes the shown name and
-                        // the page returns to DetectorName.
+                case (byte)PanelCode.CODE_ACKN: {
+                        // The panel's CODE_ACKN ends the edit: the typed name becomes the shown
+                        // name and the page returns to DetectorName.
                         keypadstate = KeypadState.Nominal;
                         DisplayKeys();
 
@@ -216,7 +216,7 @@ namespace VirtualPanelLib.Pages {
 
         private void Enter(object sender, RoutedEventArgs e) {
             // Sends the text as it is, including an empty name. Page state changes only when a
-            // type-1 packet comes back.
+            // CODE_ACKN comes back.
             Protocol.SendSetDetectorName(CurrentDetectorNumber, CurrentZoneNumber, mNewName.Text);
         }
 

@@ -45,9 +45,9 @@ namespace VirtualPanelLib.Pages
         private void Protocol_PacketArrived(System.Collections.Generic.List<byte> packet)
         {
             byte[] data = packet.ToArray();
-            switch ((int)packet[4])
+            switch (packet[4])
             {
-                case (int)PanelCode.CODE_CP_LOG_ITEM:
+                case (byte)PanelCode.CODE_CP_LOG_ITEM:
                     // A value of 127 in the central byte means no item in that direction. The
                     // counter steps back to the last item reached, and Previous leads back from it.
                     if (data[6] == 127)

@@ -79,7 +79,7 @@ namespace VirtualPanelLib.Pages
 
             switch (data[4])
             {
-                case 99:
+                case (byte)PanelCode.CODE_CP_PERIPH:
                     GeneralFunctions.ReportIncoming("CODE_CP_PERIPH", packet);
 
                     switch (currentPeriferalType)
@@ -151,9 +151,9 @@ namespace VirtualPanelLib.Pages
                     }
                     break;
 
-                // Code 18 is answered only by requesting the version. The periphery chain is not
-                // touched.
-                case 18:
+                // CODE_CP_PRESENT is answered only by requesting the version. The periphery chain
+                // is not touched.
+                case (byte)PanelCode.CODE_CP_PRESENT:
                     GeneralFunctions.ReportIncoming("CODE_CP_PRESENT", packet);
                     Protocol.SendVersion();
                     break;

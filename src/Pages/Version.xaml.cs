@@ -65,7 +65,7 @@ namespace VirtualPanelLib.Pages
             // Byte 4 holds the packet code; packets shorter than five bytes would throw here.
             switch (bpac[4])
             {
-                case 101:
+                case (byte)PanelCode.CODE_CP_CVERSION:
                     GeneralFunctions.ReportIncoming("CODE_CP_CVERSION",
                                                     packet);
                     // The central version is read as a name from the reply, starting at byte 6,
