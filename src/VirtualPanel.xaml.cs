@@ -308,15 +308,16 @@ namespace VirtualPanelLib
                     ParseZoneReportExt(packet);
                     break;
                 case (byte)PanelCode.CODE_CP_REPORT_DET_EXT:
-                    // Detector reports whose state byte is 41 to 44 are neither shown nor logged,
-                    // and neither are packets too short to contain byte 27.
-                    if (packet.Count > 27 && packet[27] != 41)
+                    // Detector reports whose state is a service or test change (DetectorInDienst
+                    // to DetectorUitTest) are neither shown nor logged, and neither are packets
+                    // too short to contain byte 27.
+                    if (packet.Count > 27 && packet[27] != (byte)DetectorState.DetectorInDienst)
                     {
-                        if (packet[27] != 42)
+                        if (packet[27] != (byte)DetectorState.DetectorUitDienst)
                         {
-                            if (packet[27] != 43)
+                            if (packet[27] != (byte)DetectorState.DetectorInTest)
                             {
-                                if (packet[27] != 44)
+                                if (packet[27] != (byte)DetectorState.DetectorUitTest)
                                 {
                                     GeneralFunctions.ReportIncoming("CODE_CP_REPORT_DET_EXT", packet);
                                     GeneralFunctions.ReportPacket(packet.ToArray());
@@ -598,13 +599,13 @@ namespace VirtualPanelLib
         {
             switch (languagecode)
             {
-                case 1:
+                case (byte)WeldeNixLanguage.Nederlands:
                     WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture = System.Globalization.CultureInfo.GetCultureInfo("nl");
                     break;
-                case 2:
+                case (byte)WeldeNixLanguage.Frans:
                     WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture = System.Globalization.CultureInfo.GetCultureInfo("fr");
                     break;
-                case 3:
+                case (byte)WeldeNixLanguage.Engels:
                     WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture = System.Globalization.CultureInfo.GetCultureInfo("en");
                     break;
                 default:

@@ -55,7 +55,7 @@ namespace VirtualPanelLib.Pages
                 case (byte)PanelCode.CODE_CP_ZONE_ANVAL:
                     // Byte 7 picks the scale: 1 means XP values are shown as sent, anything else
                     // is treated as MD and doubled.
-                    DetType = packet[7] == 1 ? DetectorType.XP : DetectorType.MD;
+                    DetType = packet[7] == (byte)DetectorType.XP ? DetectorType.XP : DetectorType.MD;
                     ((TextBlock) grdMatrix.Children[0]).Text = string.Empty;
                     ((TextBlock) grdMatrix.Children[128]).Text = string.Empty;
                     ((TextBlock) grdMatrix.Children[129]).Text = string.Empty;

@@ -43,9 +43,9 @@ namespace VirtualPanelLib.Pages
 
             this.Clear();
 
-            // Level above zero means any access level other than None; the buttons stay clickable
+            // Any access level other than None styles them enabled; the buttons stay clickable
             // when styled disabled and then route to the access code page instead.
-            if (AccessCode.Level > 0)
+            if (AccessCode.Level > AccessLevels.None)
             {
                 this.mSetOutService.Style = (Style)this.FindResource("SideButtonEnabled");
                 this.mSetInTest.Style = (Style)this.FindResource("SideButtonEnabled");
@@ -403,7 +403,7 @@ namespace VirtualPanelLib.Pages
         {
             VirtualPanel.UserActive = true;
 
-            if (AccessCode.Level > 0)
+            if (AccessCode.Level > AccessLevels.None)
             {
                 // The requested state is the opposite of the displayed one: "No" out of service
                 // sends Off, which takes the detector out of service. The check compares localized
@@ -425,7 +425,7 @@ namespace VirtualPanelLib.Pages
         {
             VirtualPanel.UserActive = true;
 
-            if (AccessCode.Level > 0)
+            if (AccessCode.Level > AccessLevels.None)
             {
                 // Shown "No" in test sends On to start the test, otherwise Off.
                 Protocol.SendServiceTestState(DGZitem.Detector, TestOrServiceItem.Test,
