@@ -76,11 +76,8 @@ namespace VirtualPanelLib {
         #region Parsing
 
         public static char[] TrimChars() {
-            // Index 0 stays '\0', so names are trimmed of both trailing NUL bytes and trailing
-            // spaces.
-            char[] trimchars = new char[2];
-            trimchars[1] = ' ';
-            return trimchars;
+            // Names are trimmed of both trailing NUL bytes and trailing spaces.
+            return new char[] { '\0', ' ' };
         }
 
         public static string ParseCentralNumber(byte number) {

@@ -197,18 +197,16 @@ namespace VirtualPanelLib
         /// </summary>
         private void SetLed(Border control, bool visible)
         {
-            TextBlock tb;
+            TextBlock tb = (TextBlock)control.Child;
             if (visible)
             {
-                tb = (TextBlock)control.Child;
                 control.Background = tb.Background;
                 tb.Visibility = System.Windows.Visibility.Visible;
             }
             else
             {
-                TextBlock tb2 = (TextBlock)control.Child;
                 control.Background = Brushes.Transparent;
-                tb2.Visibility = System.Windows.Visibility.Hidden;
+                tb.Visibility = System.Windows.Visibility.Hidden;
             }
         }
 
@@ -642,11 +640,11 @@ namespace VirtualPanelLib
         {
             if (enabled)
             {
-                mBtnEvacDelay.Content = (string)GeneralFunctions.GetUIString("EvacDelay");
+                mBtnEvacDelay.Content = GeneralFunctions.GetUIString("EvacDelay");
             }
             else
             {
-                mBtnEvacDelay.Content = (string)GeneralFunctions.GetUIString("EvacDirect");
+                mBtnEvacDelay.Content = GeneralFunctions.GetUIString("EvacDirect");
             }
         }
 
@@ -779,7 +777,7 @@ namespace VirtualPanelLib
 
                 al.CentralID = packet[6];
                 al.GroupID = gnr;
-                al.CentralName = Encoding.ASCII.GetString(packet, 7, 21).TrimEnd(GeneralFunctions.TrimChars()); ;
+                al.CentralName = Encoding.ASCII.GetString(packet, 7, 21).TrimEnd(GeneralFunctions.TrimChars());
                 al.Description = string.Format("{0} nr {1}: {2}", 
                                                 GeneralFunctions.GetUIString("Group"), 
                                                 packet[28], 
@@ -805,7 +803,7 @@ namespace VirtualPanelLib
                 Alert al = new Alert();
                 al.CentralID = packet[6];
                 al.GroupID = gnr;
-                al.CentralName = Encoding.ASCII.GetString(packet, 7, 21).TrimEnd(GeneralFunctions.TrimChars()); ;
+                al.CentralName = Encoding.ASCII.GetString(packet, 7, 21).TrimEnd(GeneralFunctions.TrimChars());
                 al.Description = string.Format("{0} nr {1}: {2}",
                                                 GeneralFunctions.GetUIString("Group"),
                                                 packet[28],
@@ -859,9 +857,8 @@ namespace VirtualPanelLib
 
             string hour, minutes;
             {
-                int x = Pages.DateTime.Clock.Hour;
                 // Hours and minutes are zero-padded to two digits, so 7:05 is shown as "07:05".
-                hour = x.ToString().Trim();
+                hour = Pages.DateTime.Clock.Hour.ToString().Trim();
                 if (hour.Length < 2)
                     hour = string.Format("0{0}", hour);
                 minutes = Pages.DateTime.Clock.Minute.ToString().Trim();

@@ -508,7 +508,7 @@ namespace VirtualPanelLib.Pages
                 if (packet[58] > 0)
                 {
                     mZoneNumber.Text = GeneralFunctions.ParseGroupNumber(packet[58]);
-                    mZoneName.Text = GeneralFunctions.ParseName(packet.ToArray(), 59, 32);
+                    mZoneName.Text = GeneralFunctions.ParseName(list, 59, 32);
                     mDetectorNumber.Text = string.Format("{0} (Net {1})", GeneralFunctions.ParseDetectorNumber(list[6]), packet[7].ToString());
                 }
             }

@@ -259,7 +259,6 @@ namespace VirtualPanelLib.Pages
 
         void SetDate(object sender, RoutedEventArgs e)
         {
-            System.Globalization.DateTimeFormatInfo formatInfo = System.Globalization.DateTimeFormatInfo.GetInstance(LocalizeDictionary.Instance.Culture);
             // The date is rebuilt from the label texts, not from Clock; seconds are sent as 0.
             System.DateTime date = new System.DateTime(int.Parse(mYear.Content.ToString()), int.Parse(mMonth.Content.ToString()), int.Parse(mDay.Content.ToString()), int.Parse(mHour.Content.ToString()), int.Parse(mMinute.Content.ToString()), 0);
 

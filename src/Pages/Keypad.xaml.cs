@@ -211,7 +211,7 @@ namespace VirtualPanelLib.Pages {
             // Same 50-character cap as PressKey, so a space is dropped once the name is full.
             if (mNewName.Text.Length < 50) {
                 mNewName.Text += " ";
-            };
+            }
         }
 
         private void Enter(object sender, RoutedEventArgs e) {
@@ -233,7 +233,7 @@ namespace VirtualPanelLib.Pages {
             // 50 characters, e.g. at length 49 one more key is accepted and then input stops.
             if (mNewName.Text.Length < 50) {
                 mNewName.Text += ((Button)sender).Content.ToString();
-            };
+            }
         }
 
         private void Backspace(object sender, RoutedEventArgs e) {

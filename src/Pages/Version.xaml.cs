@@ -38,7 +38,7 @@ namespace VirtualPanelLib.Pages
             Protocol.PacketArrived += packetDelegate;
             // Cleared on every show so a previous central version is not shown until the new reply
             // arrives.
-            mVersionCentral.Text = string.Format("");
+            mVersionCentral.Text = string.Empty;
             mVersionLCD.Text = string.Format("{0}.{1}",
                                              VirtualPanel.VersionNumberMajor,
                                              VirtualPanel.VersionNumberMinor);
