@@ -480,21 +480,21 @@ namespace VirtualPanelLib.Pages
         /// </summary>
         private void ParseServiceTestState(System.Collections.Generic.List<byte> packet)
         {
-            byte[] list = packet.ToArray();
+            byte[] bytes = packet.ToArray();
 
-            this.mDetectorNumber.Text = GeneralFunctions.ParseDetectorNumber(list[6]);
-            this.mDetectorName.Text = GeneralFunctions.ParseName(list, 8, 50);
+            this.mDetectorNumber.Text = GeneralFunctions.ParseDetectorNumber(bytes[6]);
+            this.mDetectorName.Text = GeneralFunctions.ParseName(bytes, 8, 50);
 
             // Out of service is encoded as 0 and in test as 1.
-            OutOfService = list[91] == 0;
+            OutOfService = bytes[91] == 0;
             this.mOutService.Content = OutOfService ? GeneralFunctions.GetUIString("Yes") : GeneralFunctions.GetUIString("No");
             this.mSetOutService.Content = OutOfService ? GeneralFunctions.GetUIString("InService") : GeneralFunctions.GetUIString("OutService");
 
-            InTest = list[92] == 1;
+            InTest = bytes[92] == 1;
             this.mInTest.Content = InTest ? GeneralFunctions.GetUIString("Yes") : GeneralFunctions.GetUIString("No");
             this.mSetInTest.Content = InTest ? GeneralFunctions.GetUIString("OutTest") : GeneralFunctions.GetUIString("InTest");
 
-            this.mAnVal.Content = Encoding.ASCII.GetString(list, 93, 3).TrimEnd(GeneralFunctions.TrimChars());
+            this.mAnVal.Content = Encoding.ASCII.GetString(bytes, 93, 3).TrimEnd(GeneralFunctions.TrimChars());
 
             // The panel reply sets the current selection, so group and filtered navigation follow
             // what the panel returned.
@@ -508,8 +508,8 @@ namespace VirtualPanelLib.Pages
                 if (packet[58] > 0)
                 {
                     mZoneNumber.Text = GeneralFunctions.ParseGroupNumber(packet[58]);
-                    mZoneName.Text = GeneralFunctions.ParseName(list, 59, 32);
-                    mDetectorNumber.Text = string.Format("{0} (Net {1})", GeneralFunctions.ParseDetectorNumber(list[6]), packet[7].ToString());
+                    mZoneName.Text = GeneralFunctions.ParseName(bytes, 59, 32);
+                    mDetectorNumber.Text = string.Format("{0} (Net {1})", GeneralFunctions.ParseDetectorNumber(bytes[6]), packet[7].ToString());
                 }
             }
         }

@@ -50,7 +50,7 @@ namespace VirtualPanelLib.Pages
             ClearFields();
             ShowZoneButtons(false);
             ShowDetectorControls(false);
-            ShowEditbutton(false);
+            ShowEditButton(false);
             request = RequestType.Central;
             Protocol.SendAskCentralName(Protocol.CurrentCentralId);
         }
@@ -96,7 +96,7 @@ namespace VirtualPanelLib.Pages
                     currentDetectorType = bytes[58];
                     // The dictionary lookup throws if the byte is not a DetectorDevice key.
                     mDetectorType.Text = Protocol.DetectorDeviceTypes[(DetectorDevice)currentDetectorType];
-                    ShowEditbutton(true);
+                    ShowEditButton(true);
                     // Once a detector is shown, the zone buttons are hidden so the zone cannot
                     // change while detectors are being browsed.
                     ShowZoneButtons(false);
@@ -120,7 +120,7 @@ namespace VirtualPanelLib.Pages
                             mDetectorNumber.Text = GeneralFunctions.ParseDetectorNumber(currentDetector);
                             mDetectorName.Text = GeneralFunctions.GetUIString("Absent");
                             mDetectorType.Text = string.Empty;
-                            ShowEditbutton(false);
+                            ShowEditButton(false);
                             ShowZoneButtons(false);
                             ShowDetectorControls(true);
                             break;
@@ -169,7 +169,7 @@ namespace VirtualPanelLib.Pages
             }
         }
 
-        private void ShowEditbutton(bool show)
+        private void ShowEditButton(bool show)
         {
             mBtnEditName.Visibility = show ? Visibility.Visible : Visibility.Hidden;
         }
@@ -263,7 +263,7 @@ namespace VirtualPanelLib.Pages
             {
                 case RequestType.Detector:
                     ShowDetectorControls(false);
-                    ShowEditbutton(false);
+                    ShowEditButton(false);
                     ShowZoneButtons(true);
                     request = RequestType.Zone;
                     break;

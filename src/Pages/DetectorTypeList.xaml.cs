@@ -39,7 +39,7 @@ namespace VirtualPanelLib.Pages
             listbox = lstDetectorTypes;
         }
 
-        #region IPage Members
+        #region IBasePage Members
 
         public void Show()
         {
@@ -72,10 +72,10 @@ namespace VirtualPanelLib.Pages
 
         private void Protocol_PacketArrived(List<byte> packet)
         {
-            var apac = packet.ToArray();
+            var data = packet.ToArray();
             // Byte 4 is the packet code; only CODE_ACKN, an acknowledgement, is handled and
             // everything else is ignored.
-            switch (apac[4])
+            switch (data[4])
             {
                 case (byte)PanelCode.CODE_ACKN:
                     GeneralFunctions.ReportIncoming("CODE_ACKN",

@@ -43,64 +43,64 @@ namespace VirtualPanelLib.Pages
             switch (code)
             {
                 case (byte)PanelCode.CODE_CP_DET_NAME:
-                    StringBuilder buildertext83 = new StringBuilder();
-                    buildertext83.Append(GeneralFunctions.GetUIString("Detector"));
-                    buildertext83.AppendLine(packet[6].ToString());
+                    StringBuilder detectorNameText = new StringBuilder();
+                    detectorNameText.Append(GeneralFunctions.GetUIString("Detector"));
+                    detectorNameText.AppendLine(packet[6].ToString());
 
                     // Bytes 8 up to 57 hold the name, and byte 58, just after it, the detector type.
-                    buildertext83.AppendLine(GeneralFunctions.ParseName(packet.ToArray(), 8, 50));
-                    buildertext83.Append(packet[58]);
+                    detectorNameText.AppendLine(GeneralFunctions.ParseName(packet.ToArray(), 8, 50));
+                    detectorNameText.Append(packet[58]);
 
-                    MessageBox.Show(buildertext83.ToString(), string.Empty, MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show(detectorNameText.ToString(), string.Empty, MessageBoxButton.OK, MessageBoxImage.Information);
                     break;
                 case (byte)PanelCode.CODE_CP_RELAIS_STATE:
-                    StringBuilder buildertext41 = new StringBuilder();
-                    buildertext41.Append(GeneralFunctions.GetUIString("RelaisState"));
-                    buildertext41.Append(" : ");
-                    buildertext41.AppendLine(Environment.NewLine);
+                    StringBuilder relaisStateText = new StringBuilder();
+                    relaisStateText.Append(GeneralFunctions.GetUIString("RelaisState"));
+                    relaisStateText.Append(" : ");
+                    relaisStateText.AppendLine(Environment.NewLine);
 
                     // Each of bytes 6 to 9 holds four relays in its low bits. Example: j = 1 with
                     // byte 7 equal to 0x05 gives relays 5 and 7 on and 6 and 8 off.
                     for (int j = 0; j < 4; j++)
                     {
-                        buildertext41.Append("relais nr. ");
-                        buildertext41.Append((j * 4 + 1).ToString());
-                        buildertext41.Append(" ");
-                        buildertext41.AppendLine((packet[6 + j] & 0x01) == 0x01 ? GeneralFunctions.GetUIString("On") : GeneralFunctions.GetUIString("Off"));
-                        buildertext41.Append("relais nr. ");
-                        buildertext41.Append((j * 4 + 2).ToString());
-                        buildertext41.Append(" ");
-                        buildertext41.AppendLine((packet[6 + j] & 0x02) == 0x02 ? GeneralFunctions.GetUIString("On") : GeneralFunctions.GetUIString("Off"));
-                        buildertext41.Append("relais nr. ");
-                        buildertext41.Append((j * 4 + 3).ToString());
-                        buildertext41.Append(" ");
-                        buildertext41.AppendLine((packet[6 + j] & 0x04) == 0x04 ? GeneralFunctions.GetUIString("On") : GeneralFunctions.GetUIString("Off"));
-                        buildertext41.Append("relais nr. ");
-                        buildertext41.Append((j * 4 + 4).ToString());
-                        buildertext41.Append(" ");
-                        buildertext41.AppendLine((packet[6 + j] & 0x08) == 0x08 ? GeneralFunctions.GetUIString("On") : GeneralFunctions.GetUIString("Off"));
+                        relaisStateText.Append("relais nr. ");
+                        relaisStateText.Append((j * 4 + 1).ToString());
+                        relaisStateText.Append(" ");
+                        relaisStateText.AppendLine((packet[6 + j] & 0x01) == 0x01 ? GeneralFunctions.GetUIString("On") : GeneralFunctions.GetUIString("Off"));
+                        relaisStateText.Append("relais nr. ");
+                        relaisStateText.Append((j * 4 + 2).ToString());
+                        relaisStateText.Append(" ");
+                        relaisStateText.AppendLine((packet[6 + j] & 0x02) == 0x02 ? GeneralFunctions.GetUIString("On") : GeneralFunctions.GetUIString("Off"));
+                        relaisStateText.Append("relais nr. ");
+                        relaisStateText.Append((j * 4 + 3).ToString());
+                        relaisStateText.Append(" ");
+                        relaisStateText.AppendLine((packet[6 + j] & 0x04) == 0x04 ? GeneralFunctions.GetUIString("On") : GeneralFunctions.GetUIString("Off"));
+                        relaisStateText.Append("relais nr. ");
+                        relaisStateText.Append((j * 4 + 4).ToString());
+                        relaisStateText.Append(" ");
+                        relaisStateText.AppendLine((packet[6 + j] & 0x08) == 0x08 ? GeneralFunctions.GetUIString("On") : GeneralFunctions.GetUIString("Off"));
                     }
 
-                    MessageBox.Show(buildertext41.ToString(), GeneralFunctions.GetUIString("RelaisState"), MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show(relaisStateText.ToString(), GeneralFunctions.GetUIString("RelaisState"), MessageBoxButton.OK, MessageBoxImage.Information);
                     break;
                 case (byte)PanelCode.CODE_CP_DET_ZONE_NAME:
-                    StringBuilder buildertext126 = new StringBuilder();
-                    buildertext126.Append(GeneralFunctions.GetUIString("Detector"));
-                    buildertext126.Append(" ");
-                    buildertext126.AppendLine(packet[6].ToString());
+                    StringBuilder detectorZoneNameText = new StringBuilder();
+                    detectorZoneNameText.Append(GeneralFunctions.GetUIString("Detector"));
+                    detectorZoneNameText.Append(" ");
+                    detectorZoneNameText.AppendLine(packet[6].ToString());
 
-                    byte[] data126 = packet.ToArray();
-                    buildertext126.AppendLine(GeneralFunctions.ParseName(data126, 8, 50));
+                    byte[] data = packet.ToArray();
+                    detectorZoneNameText.AppendLine(GeneralFunctions.ParseName(data, 8, 50));
                     // Byte 124 lies after all three byte ranges below, but it is printed before
                     // them.
-                    buildertext126.AppendLine(packet[124].ToString());
+                    detectorZoneNameText.AppendLine(packet[124].ToString());
 
                     // Bytes 58 to 89 and then 92 to 123 form the next two fields; bytes 90 and 91
                     // are skipped.
-                    buildertext126.AppendLine(GeneralFunctions.ParseName(data126, 58, 32));
-                    buildertext126.AppendLine(GeneralFunctions.ParseName(data126, 92, 32));
+                    detectorZoneNameText.AppendLine(GeneralFunctions.ParseName(data, 58, 32));
+                    detectorZoneNameText.AppendLine(GeneralFunctions.ParseName(data, 92, 32));
 
-                    MessageBox.Show(buildertext126.ToString(), GeneralFunctions.GetUIString("Detector"), MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show(detectorZoneNameText.ToString(), GeneralFunctions.GetUIString("Detector"), MessageBoxButton.OK, MessageBoxImage.Information);
 
                     break;
             }

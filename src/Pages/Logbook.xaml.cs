@@ -25,7 +25,7 @@ namespace VirtualPanelLib.Pages
         }
         #endregion
 
-        #region IPage Interface
+        #region IBasePage Members
         public void Show()
         {
             this.mCentralTitle.Text = GeneralFunctions.GetUIString("Logbook");

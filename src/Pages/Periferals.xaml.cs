@@ -88,9 +88,9 @@ namespace VirtualPanelLib.Pages
                             // The LCD row is filled from a local 14-byte array rather than from
                             // the packet. Only index 6 is set, to 1, so LCD slot 1 gets the state
                             // with value 1 and slots 2 to 8 get the state with value 0.
-                            byte[] fakeReal = new byte[14];
-                            fakeReal[6] = 1;
-                            ParsePeriferalByte("lblLCD", fakeReal, 5, 8);
+                            byte[] lcdStates = new byte[14];
+                            lcdStates[6] = 1;
+                            ParsePeriferalByte("lblLCD", lcdStates, 5, 8);
                             ShowLCDs(true);
                             // Control panels use data[6..13] (offset 5, slots 1 to 8). Repeaters
                             // use data[14..21] (offset 13). The LCD_CP_RP reply must therefore be

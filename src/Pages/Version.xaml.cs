@@ -30,7 +30,7 @@ namespace VirtualPanelLib.Pages
             packetDelegate = Protocol_PacketArrived;
         }
 
-        #region IPage Members
+        #region IBasePage Members
 
         public void Show()
         {
@@ -60,17 +60,17 @@ namespace VirtualPanelLib.Pages
 
         private void Protocol_PacketArrived(List<byte> packet)
         {
-            var bpac = packet.ToArray();
+            var data = packet.ToArray();
 
             // Byte 4 holds the packet code; packets shorter than five bytes would throw here.
-            switch (bpac[4])
+            switch (data[4])
             {
                 case (byte)PanelCode.CODE_CP_CVERSION:
                     GeneralFunctions.ReportIncoming("CODE_CP_CVERSION",
                                                     packet);
                     // The central version is read as a name from the reply, starting at byte 6,
                     // with length 5.
-                    mVersionCentral.Text = GeneralFunctions.ParseName(bpac,
+                    mVersionCentral.Text = GeneralFunctions.ParseName(data,
                                                                       6,
                                                                       5);
                     break;
