@@ -107,9 +107,6 @@ namespace VirtualPanelLib.Pages
                         this.mEvacDirect.Content = GeneralFunctions.GetUIString("None");
                         this.hour = 0;
                         this.minutes = 0;
-
-                        this.lblHour.Content = this.hour.ToString();
-                        this.lblMinutes.Content = this.minutes.ToString();
                     }
                     else
                     {
@@ -121,10 +118,10 @@ namespace VirtualPanelLib.Pages
                             "{0}h:{1}m",
                             this.hour,
                             this.minutes);
-
-                        this.lblHour.Content = this.hour.ToString();
-                        this.lblMinutes.Content = this.minutes.ToString();
                     }
+
+                    this.lblHour.Content = this.hour.ToString();
+                    this.lblMinutes.Content = this.minutes.ToString();
 
                     // Any reply closes the editor, so after Enter or Disable the page returns to
                     // showing the value read back from the unit.
